@@ -22,6 +22,7 @@ public class BackwardMaterialBuilderTests
 		Console.SetOut(output);
 		Console.SetIn(new StringReader(string.Join("\n", input)));
 		Program.Main(new[] { path });
+		File.Delete(path);
 		return output.ToString().Replace("\r", "");
 	}
 

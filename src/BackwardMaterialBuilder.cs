@@ -62,6 +62,11 @@ public class BackwardMaterialBuilder : ScriptableWizard
 		// overwritten.
 		doCreateBWMaterial  = targetRenderer == null;
 		targetRenderer = (Renderer) cmd.context;
+		// m_Win and targetRenderer are shared by every wizard, so the earlier wizard is closed before
+		// they point at the new one.
+		if (m_Win != null){
+			m_Win.Close();
+		}
 		m_Win = (BackwardMaterialBuilder)DisplayWizard("Create & Update Backwards Materials", typeof(BackwardMaterialBuilder));	
 		
 	}
@@ -108,8 +113,10 @@ public class BackwardMaterialBuilder : ScriptableWizard
 			}
 			GUILayout.Space(50);
 			
-			// intSelectedMat is not clamped. If pruning shortens matNames below the stored index,
-			// this indexer throws.
+			// Pruning can shorten matNames below the stored index, so the index is kept in the list.
+			if (intSelectedMat >= matNames.Count){
+				intSelectedMat = matNames.Count - 1;
+			}
 			regularMaterial = matsMap[matNames[intSelectedMat]];
 			        
 				if (GUILayout.Button("Proceed")) {
@@ -336,10 +343,12 @@ public class BackwardMaterialBuilder : ScriptableWizard
 		string str1 = mat1.shader.name;
 		string str2 = mat2.shader.name;
 		
-		// Both names must contain a space before the last word; LastIndexOf returns -1 when there
-		// is none, and Substring(0, -1) throws. The text after the last space is dropped, so for
-		// example "Custom Diffuse Regular" and "Custom Diffuse Backward" both compare as "Custom
-		// Diffuse".
+		// The text after the last space is dropped, so for example "Custom Diffuse Regular" and
+		// "Custom Diffuse Backward" both compare as "Custom Diffuse". A name with no space has no
+		// such base and only matches the same name.
+		if (str1.LastIndexOf(' ') < 0 || str2.LastIndexOf(' ') < 0){
+			return str1 == str2;
+		}
 		return str1.Substring(0,str1.LastIndexOf(' ')) == str2.Substring(0,str2.LastIndexOf(' '));
 	}
 	

@@ -9,7 +9,8 @@ public class BackwardMaterialBuilderTests
 		+ "material Skin: Custom Diffuse Regular: _Glow=3\n"
 		+ "material Eyes: Custom Eyes Regular: _Glow=1\n"
 		+ "material Back: Custom Diffuse Backward: _Glow=0\n"
-		+ "material Alien: Plain Bumped Regular: _Glow=5\n";
+		+ "material Alien: Plain Bumped Regular: _Glow=5\n"
+		+ "material Flat: Standard: _Glow=7\n";
 	const string Item = "Set 2-sided Materials";
 	const string EndOfInput = "End of input: the window is closed.";
 
@@ -99,9 +100,10 @@ public class BackwardMaterialBuilderTests
 	[Fact]
 	public void ATargetOfAnotherBaseNeedsForceShader()
 	{
-		string output = Run("renderer MeshRenderer Hero: Body, Eyes", Item, "2", "Ok", "5", "3 Alien", "5", "2", "Ok", "4", "5");
+		string output = Run("renderer MeshRenderer Hero: Body, Eyes", Item, "2", "Ok", "5", "3 Flat", "5", "2", "Ok", "3 Alien", "5", "2", "Ok", "4", "5");
 
 		Assert.Contains("The selected material is Null !", output);
+		Assert.Contains("Target Backup Material : Flat\n4. [ ] Force Shader\n5. [Proceed]\nError !\nCopy failed", output);
 		Assert.Contains("Copy failed because of uncompatible shaders.", output);
 		Assert.DoesNotContain(EndOfInput, output);
 		Assert.EndsWith("  1. Alien (Custom Diffuse Backward) _Glow=2 _Shininess=0.5\n  2. Eyes (Custom Eyes Regular) _Glow=1\n", output);
